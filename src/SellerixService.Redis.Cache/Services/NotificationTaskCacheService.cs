@@ -41,7 +41,7 @@ namespace Sellerix.Notification.RCAL.Services {
             return true;
         }
         
-        private static bool ResetCache(Dictionary<long, INotificationTask> notificationTaskDictionary, IDatabase cacheClient, out int count)
+        public static bool ResetCache(Dictionary<long, INotificationTask> notificationTaskDictionary, IDatabase cacheClient, out int count)
         {
             int updateAt = 0;
             foreach (var item in notificationTaskDictionary)
